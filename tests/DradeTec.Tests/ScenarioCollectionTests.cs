@@ -1,0 +1,260 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using DradeTec;
+using Xunit;
+
+namespace DradeTec.Tests
+{
+	public class ScenarioCollectionTests : IDisposable
+	{
+		readonly string dir = Path.Combine(Path.GetTempPath(), "DradeTec" + Guid.NewGuid().ToString("N"));
+		readonly string file;
+
+		public ScenarioCollectionTests()
+		{
+			Directory.CreateDirectory(dir);
+			file = Path.Combine(dir, "c.xml");
+		}
+
+		public void Dispose()
+		{
+			Directory.Delete(dir, true);
+		}
+
+		static ScenarioCollection NewCollection()
+		{
+			ScenarioCollection sc = new ScenarioCollection();
+			sc.Initialize();
+			sc.AddCurrency("EUR", "Euro", ExchangeRateQuotationType.indirect);
+			sc.AddYieldCurve("Gov", "Government", "LinearInterp", "Rating", "AAA");
+			return sc;
+		}
+
+		// a scenario with one US environment in January 2020: flat Gov curve at aRate, an equity return, CPI and EUR at aRate too
+		static Scenario MakeScenario(string aID, double aRate)
+		{
+			Scenario s = new Scenario();
+			s.Initialize(aID);
+			EconEnvironment e = new EconEnvironment();
+			e.Initialize(1, 2020, "US");
+			IYieldCurve yc = new LinearInterpYieldCurveFactory().makeInstance();
+			yc.SetInterestRate(12, aRate);
+			yc.SetInterestRate(24, aRate);
+			e.AddCurve("Gov", yc);
+			e.AddEquityReturns("Stocks", aRate, 2 * aRate);
+			e.AddMiscRate("CPI", aRate);
+			s.AddEnvironment(e);
+			s.AddExchangeRate(1, 2020, "EUR", 1 + aRate);
+			return s;
+		}
+
+		ScenarioCollection WriteInMemory(params string[] ids)
+		{
+			ScenarioCollection sc = NewCollection();
+			sc.InMemory = true;
+			foreach (string id in ids)
+			{
+				sc.AddScenario(MakeScenario(id, Convert.ToInt32(id) / 100.0));
+			}
+			Assert.True(sc.WriteXml(file));
+			return sc;
+		}
+
+		static void AssertScenario(IScenario s, string aID)
+		{
+			double rate = Convert.ToInt32(aID) / 100.0;
+			IEconEnvironment e = s.GetEnvironment(1, 2020, "US");
+			Assert.Equal(aID, s.ID);
+			Assert.Equal(Math.Pow(1 + rate / 2, 2) - 1, e.GetIntRate("Gov", YieldCurveType.bondCurve, 60, 1), 12);
+			Assert.Equal(2 * rate, e.GetEquityGrowthReturn("Stocks"));
+			Assert.Equal(rate, e.GetMiscRate("CPI"));
+			Assert.Equal(1 + rate, s.GetExchangeRate(1, 2020, "EUR"));
+		}
+
+		[Fact]
+		public void HeaderAndCataloguesReadBackAsWritten()
+		{
+			ScenarioCollection sc = NewCollection();
+			sc.Generator = "ESG";
+			sc.GeneratorSeed = "7";
+			sc.CreatorName = "Ann";
+			sc.Comments = "test";
+			sc.StartDate = 20200115;
+			sc.MonthsPerPeriod = 12;
+			sc.Countries.Add("US", "United States");
+			sc.EquityTypes.Add("Stocks", "Large caps");
+			sc.MiscRates.Add("CPI", "Inflation");
+			sc.InMemory = true;
+			sc.AddScenario(MakeScenario("1", 0.01));
+			Assert.True(sc.WriteXml(file));
+
+			ScenarioCollection read = new ScenarioCollection();
+			Assert.True(read.ReadXml(file));
+			Assert.Equal("ESG", read.Generator);
+			Assert.Equal("7", read.GeneratorSeed);
+			Assert.Equal("Ann", read.CreatorName);
+			Assert.Equal("test", read.Comments);
+			Assert.Equal(2020, read.StartYear);
+			Assert.Equal(1, read.StartMonth);
+			Assert.Equal(12, read.MonthsPerPeriod);
+			Assert.Equal("Euro", read.GetCurrencyName("EUR"));
+			Assert.Equal(ExchangeRateQuotationType.indirect, read.GetCurrencyQuotation("EUR"));
+			IYieldCurveDescriptor ycd = read.GetYieldCurveDescriptor("Gov");
+			Assert.Equal("Government", ycd.Name);
+			Assert.Equal("LinearInterp", ycd.StorageType);
+			Assert.Equal("AAA", ycd.QualityLevel);
+			Assert.Equal("United States", read.Countries["US"]);
+			Assert.Equal("Large caps", read.EquityTypes["Stocks"]);
+			Assert.Equal("Inflation", read.MiscRates["CPI"]);
+		}
+
+		[Fact]
+		public void StartDateAndItsPartsAgree()
+		{
+			ScenarioCollection sc = NewCollection();
+			sc.StartDate = 20210315;
+			Assert.Equal(2021, sc.StartYear);
+			Assert.Equal(3, sc.StartMonth);
+			Assert.Equal(15, sc.StartDay);
+			sc.StartMonth = 4;
+			Assert.Equal(20210415, sc.StartDate);
+		}
+
+		[Fact]
+		public void WhatTheHeaderDoesNotNameIsNotFound()
+		{
+			ScenarioCollection sc = NewCollection();
+			Assert.Null(sc.GetCurrencyName("JPY"));
+			Assert.Equal(ExchangeRateQuotationType.none, sc.GetCurrencyQuotation("JPY"));
+			Assert.Null(sc.GetYieldCurveDescriptor("Corp"));
+		}
+
+		[Fact]
+		public void CurveFactoryAddedByStorageTypeMakesTheCurvesRead()
+		{
+			ScenarioCollection sc = NewCollection();
+			sc.AddYieldCurve("Fit", "Fitted", "Fitted", "", "");
+			Scenario s = MakeScenario("1", 0.01);
+			IYieldCurve yc = new NSInterpYieldCurveFactory().makeInstance();
+			yc.SetInterestRate(24, 0.05);
+			s.GetEnvironment(1, 2020, "US").AddCurve("Fit", yc);
+			sc.InMemory = true;
+			sc.AddScenario(s);
+			Assert.True(sc.WriteXml(file));
+
+			ScenarioCollection read = new ScenarioCollection();
+			Assert.True(read.OpenReadXml(file));
+			read.AddYieldCurveFactory("Fitted", new NSInterpYieldCurveFactory());
+			IYieldCurve back = read.GetScenario("1").GetEnvironment(1, 2020, "US").GetCurve("Fit");
+			read.CloseReadXml();
+			Assert.Equal("NSInterp", back.StorageType);
+			Assert.Equal(0.05, back.GetRate(YieldCurveType.spotCurve, 100, 1), 12);
+		}
+
+		[Fact]
+		public void WriteXmlWritesTheFileAndAnIndexOfItsScenarios()
+		{
+			WriteInMemory("1", "2");
+			byte[] bytes = File.ReadAllBytes(file);
+			XmlDocument index = new XmlDocument();
+			index.Load(Path.Combine(dir, "c.offsets.xml"));
+			XmlNodeList entries = index.DocumentElement.ChildNodes;
+			Assert.Equal(2, entries.Count);
+			foreach (XmlElement entry in entries)
+			{
+				string text = System.Text.Encoding.UTF8.GetString(bytes, Convert.ToInt32(entry.GetAttribute("Offset")), 100).TrimStart();
+				Assert.StartsWith("<Scenario ID=\"" + entry.GetAttribute("ID") + "\"", text);
+			}
+		}
+
+		[Fact]
+		public void ReadXmlReadsEveryScenarioIntoMemory()
+		{
+			WriteInMemory("1", "2");
+			ScenarioCollection read = new ScenarioCollection();
+			Assert.True(read.ReadXml(file));
+			Assert.True(read.InMemory);
+			Assert.Equal(2, read.NumScenarios);
+			Assert.Equal(new[] { "1", "2" }, read.ScenarioIDs.Cast<string>().OrderBy(id => id));
+			AssertScenario(read.GetScenario("2"), "2");
+		}
+
+		[Fact]
+		public void StreamedWritingWritesEachScenarioAsItIsAdded()
+		{
+			ScenarioCollection sc = NewCollection();
+			Assert.True(sc.OpenWriteXml(file));
+			sc.AddScenario(MakeScenario("1", 0.01));
+			sc.AddScenario(MakeScenario("2", 0.02));
+			sc.CloseWriteXml();
+
+			ScenarioCollection read = new ScenarioCollection();
+			Assert.True(read.ReadXml(file));
+			Assert.Equal(2, read.NumScenarios);
+			AssertScenario(read.GetScenario("1"), "1");
+			AssertScenario(read.GetScenario("2"), "2");
+		}
+
+		[Fact]
+		public void StreamedReadingFetchesScenariosInAnyOrder()
+		{
+			WriteInMemory("1", "2", "3");
+			ScenarioCollection read = new ScenarioCollection();
+			Assert.True(read.OpenReadXml(file));
+			Assert.False(read.InMemory);
+			Assert.Equal(3, read.NumScenarios);
+			AssertScenario(read.GetScenario("3"), "3");
+			AssertScenario(read.GetScenario("1"), "1");
+			AssertScenario(read.GetScenario("3"), "3");
+			read.CloseReadXml();
+		}
+
+		[Fact]
+		public void InitialConditionsAreAddedToEveryScenarioRead()
+		{
+			ScenarioCollection sc = NewCollection();
+			EconEnvironment initial = new EconEnvironment();
+			initial.Initialize(12, 2019, "US");
+			initial.AddMiscRate("CPI", 0.015);
+			sc.AddInitialConditions(initial);
+			sc.InMemory = true;
+			sc.AddScenario(MakeScenario("1", 0.01));
+			sc.AddScenario(MakeScenario("2", 0.02));
+			Assert.True(sc.WriteXml(file));
+
+			ScenarioCollection read = new ScenarioCollection();
+			Assert.True(read.OpenReadXml(file));
+			foreach (string id in new[] { "1", "2" })
+			{
+				IScenario s = read.GetScenario(id);
+				Assert.Equal(0.015, s.GetEnvironment(12, 2019, "US").GetMiscRate("CPI"));
+				AssertScenario(s, id);
+			}
+			read.CloseReadXml();
+		}
+
+		[Fact]
+		public void MistakesAreRefused()
+		{
+			ScenarioCollection sc = WriteInMemory("1");
+			Assert.False(sc.WriteXml(Path.Combine(dir, "c.txt")));
+			Assert.Null(sc.GetScenario("9"));
+
+			ScenarioCollection read = new ScenarioCollection();
+			Assert.False(read.OpenReadXml(Path.Combine(dir, "c.txt")));
+			Assert.True(read.OpenReadXml(file));
+			Assert.False(read.OpenReadXml(file));
+			Assert.False(read.OpenWriteXml(Path.Combine(dir, "d.xml")));
+			Assert.Null(read.GetScenario("9"));
+			read.CloseReadXml();
+
+			ScenarioCollection write = NewCollection();
+			Assert.True(write.OpenWriteXml(Path.Combine(dir, "d.xml")));
+			Assert.False(write.OpenWriteXml(Path.Combine(dir, "e.xml")));
+			Assert.False(write.OpenReadXml(file));
+			write.CloseWriteXml();
+		}
+	}
+}
