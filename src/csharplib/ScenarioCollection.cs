@@ -98,6 +98,7 @@ namespace DradeTec
 			this.curveFactories.Add("LinearInterp", new LinearInterpYieldCurveFactory());
 			this.curveFactories.Add("CubicInterp", new CubicInterpYieldCurveFactory());
 			this.curveFactories.Add("NSInterp", new NSInterpYieldCurveFactory());
+			this.curveFactories.Add("Nelson-Siegel", new NelsonSiegelYieldCurveFactory());
 			this.curveFactories.Add("Empty", new EmptyYieldCurveFactory());
 		}
 		
@@ -975,6 +976,16 @@ namespace DradeTec
 							string scenarioID = reader.Value;
 							Scenario s = new Scenario();
 							s.Initialize(scenarioID);
+							if (reader.AttributeCount > 1)
+							{
+								s.Weight = Convert.ToDouble(reader.GetAttribute("Weight"));
+								s.Risk = reader.GetAttribute("Risk");
+							}
+							if (reader.AttributeCount > 3)
+							{
+								s.Pattern = reader.GetAttribute("Pattern");
+								s.Level = Convert.ToDouble(reader.GetAttribute("Level"));
+							}
 							if (!ReadXmlScenario(s))
 							{
 								return false;

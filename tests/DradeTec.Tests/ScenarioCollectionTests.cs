@@ -256,5 +256,69 @@ namespace DradeTec.Tests
 			Assert.False(write.OpenReadXml(file));
 			write.CloseWriteXml();
 		}
+
+		[Fact]
+		public void GetScenarioAnswersEveryTimeWithTheInitialConditions()
+		{
+			ScenarioCollection sc = NewCollection();
+			EconEnvironment initial = new EconEnvironment();
+			initial.Initialize(12, 2019, "US");
+			initial.AddMiscRate("CPI", 0.015);
+			sc.AddInitialConditions(initial);
+			sc.InMemory = true;
+			sc.AddScenario(MakeScenario("1", 0.01));
+			Assert.NotNull(sc.GetScenario("1"));
+			Assert.Equal(0.015, sc.GetScenario("1").GetEnvironment(12, 2019, "US").GetMiscRate("CPI"));
+			Assert.True(sc.WriteXml(file));
+
+			ScenarioCollection read = new ScenarioCollection();
+			Assert.True(read.OpenReadXml(file));
+			AssertScenario(read.GetScenario("1"), "1");
+			read.CloseReadXml();
+		}
+
+		[Fact]
+		public void ReadXmlKeepsWeightRiskPatternAndLevel()
+		{
+			ScenarioCollection sc = NewCollection();
+			Scenario s = MakeScenario("1", 0.01);
+			s.Weight = 0.25;
+			s.Risk = "R1";
+			s.Pattern = "Up";
+			s.Level = 2;
+			sc.InMemory = true;
+			sc.AddScenario(s);
+			Assert.True(sc.WriteXml(file));
+
+			ScenarioCollection read = new ScenarioCollection();
+			Assert.True(read.ReadXml(file));
+			IScenario back = read.GetScenario("1");
+			Assert.Equal(0.25, back.Weight);
+			Assert.Equal("R1", back.Risk);
+			Assert.Equal("Up", back.Pattern);
+			Assert.Equal(2.0, back.Level);
+		}
+
+		[Fact]
+		public void NelsonSiegelCurveReadsBackWithItsRates()
+		{
+			ScenarioCollection sc = NewCollection();
+			sc.AddYieldCurve("NS", "Parametric", "Nelson-Siegel", "", "");
+			Scenario s = MakeScenario("1", 0.01);
+			IYieldCurve yc = new NelsonSiegelYieldCurveFactory().makeInstance();
+			yc.SetStoredValue("b0", 0.04);
+			yc.SetStoredValue("b1", -0.02);
+			yc.SetStoredValue("b2", 0.005);
+			yc.SetStoredValue("k", 0.5);
+			s.GetEnvironment(1, 2020, "US").AddCurve("NS", yc);
+			sc.InMemory = true;
+			sc.AddScenario(s);
+			Assert.True(sc.WriteXml(file));
+
+			ScenarioCollection read = new ScenarioCollection();
+			Assert.True(read.ReadXml(file));
+			IEconEnvironment e = read.GetScenario("1").GetEnvironment(1, 2020, "US");
+			Assert.Equal(yc.GetRate(YieldCurveType.spotCurve, 120, 1), e.GetIntRate("NS", YieldCurveType.spotCurve, 120, 1), 12);
+		}
 	}
 }

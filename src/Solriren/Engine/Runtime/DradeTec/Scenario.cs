@@ -163,7 +163,7 @@ namespace DradeTec
 			DateCountry aKey = new DateCountry();
 			aKey.Country = e.Country;
 			aKey.DateNum = e.Date;
-			Path.Add(aKey, e);
+			Path[aKey] = e;
 		}
 		
 		public void AddExchangeRate(int aMonth, int aYear, string aCurrency, double r) 
