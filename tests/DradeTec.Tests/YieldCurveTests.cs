@@ -128,5 +128,32 @@ namespace DradeTec.Tests
 			Assert.Equal(yc.GetRate(YieldCurveType.bondCurve, 360, 1), yc.GetRate(YieldCurveType.bondCurve, 500, 1));
 			Assert.Equal(yc.GetRate(YieldCurveType.spotCurve, 0, 1), yc.GetRate(YieldCurveType.spotCurve, -3, 1));
 		}
+
+		[Fact]
+		public void NelsonSiegelHasNoNaNAtAnyMonth()
+		{
+			IYieldCurve yc = new NelsonSiegelYieldCurveFactory().makeInstance();
+			yc.SetStoredValue("b0", 0.04);
+			yc.SetStoredValue("b1", -0.02);
+			yc.SetStoredValue("b2", 0.01);
+			yc.SetStoredValue("k", 0.5);
+			Assert.Equal(0.02, yc.GetRate(YieldCurveType.spotCurve, 0, 1), 5);
+			foreach (YieldCurveType t in Enum.GetValues(typeof(YieldCurveType)))
+			{
+				for (int m = 0; m <= 360; m++)
+				{
+					Assert.False(double.IsNaN(yc.GetRate(t, m, 1)), t + " at month " + m);
+				}
+			}
+		}
+
+		[Fact]
+		public void NSInterpPassesThroughItsFirstThreePoints()
+		{
+			IYieldCurve yc = MakeCurve(new NSInterpYieldCurveFactory(), 3, 0.01, 12, 0.02, 60, 0.03);
+			Assert.Equal(0.01, yc.GetRate(YieldCurveType.spotCurve, 3, 1), 9);
+			Assert.Equal(0.02, yc.GetRate(YieldCurveType.spotCurve, 12, 1), 9);
+			Assert.Equal(0.03, yc.GetRate(YieldCurveType.spotCurve, 60, 1), 9);
+		}
 	}
 }

@@ -65,13 +65,13 @@ namespace DradeTec
 						if(n>=3)
 						{
 							tau=0.5;
-							temp1[0]=(1.0-Math.Exp(-tau*dPeriods[0]))/(tau*dPeriods[0]);
-							temp1[1]=(1.0-Math.Exp(-tau*dPeriods[1]))/(tau*dPeriods[1]);
-							temp1[2]=(1.0-Math.Exp(-tau*dPeriods[2]))/(tau*dPeriods[2]);
+							temp1[0]=(1.0-Math.Exp(-tau*dPeriods[0]/12.0))/(tau*dPeriods[0]/12.0);
+							temp1[1]=(1.0-Math.Exp(-tau*dPeriods[1]/12.0))/(tau*dPeriods[1]/12.0);
+							temp1[2]=(1.0-Math.Exp(-tau*dPeriods[2]/12.0))/(tau*dPeriods[2]/12.0);
 
-							temp2[0]=temp1[0]-Math.Exp(-tau*dPeriods[0]);
-							temp2[1]=temp1[1]-Math.Exp(-tau*dPeriods[1]);
-							temp2[2]=temp1[2]-Math.Exp(-tau*dPeriods[2]);
+							temp2[0]=temp1[0]-Math.Exp(-tau*dPeriods[0]/12.0);
+							temp2[1]=temp1[1]-Math.Exp(-tau*dPeriods[1]/12.0);
+							temp2[2]=temp1[2]-Math.Exp(-tau*dPeriods[2]/12.0);
 
 							beta2=((dRates[0]-dRates[2])*(temp1[1]-temp1[2])-(dRates[1]-dRates[2])*(temp1[0]-temp1[2]))/((temp2[0]-temp2[2])*(temp1[1]-temp1[2])-(temp2[1]-temp2[2])*(temp1[0]-temp1[2]));
 

@@ -41,6 +41,7 @@ namespace DradeTec
 					for(i=0;i<361;i++)
 					{
 						time=i/12.0;
+						if(i==0){time=1.0/12000.0;}
 						spotRates[i]=beta0+(beta1+beta2/tau)*((1-Math.Exp(-tau*time))/(tau*time))-beta2/tau*Math.Exp(-tau*time);
 					}
 					break;
