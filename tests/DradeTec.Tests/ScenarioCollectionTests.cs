@@ -32,6 +32,17 @@ namespace DradeTec.Tests
 			return sc;
 		}
 
+		// the collection above with an initial condition: CPI 0.015 in the US in December 2019
+		static ScenarioCollection NewCollectionWithInitialConditions()
+		{
+			ScenarioCollection sc = NewCollection();
+			EconEnvironment initial = new EconEnvironment();
+			initial.Initialize(12, 2019, "US");
+			initial.AddMiscRate("CPI", 0.015);
+			sc.AddInitialConditions(initial);
+			return sc;
+		}
+
 		// a scenario with one US environment in January 2020: flat Gov curve at aRate, an equity return, CPI and EUR at aRate too
 		static Scenario MakeScenario(string aID, double aRate)
 		{
@@ -214,11 +225,7 @@ namespace DradeTec.Tests
 		[Fact]
 		public void InitialConditionsAreAddedToEveryScenarioRead()
 		{
-			ScenarioCollection sc = NewCollection();
-			EconEnvironment initial = new EconEnvironment();
-			initial.Initialize(12, 2019, "US");
-			initial.AddMiscRate("CPI", 0.015);
-			sc.AddInitialConditions(initial);
+			ScenarioCollection sc = NewCollectionWithInitialConditions();
 			sc.InMemory = true;
 			sc.AddScenario(MakeScenario("1", 0.01));
 			sc.AddScenario(MakeScenario("2", 0.02));
@@ -260,11 +267,7 @@ namespace DradeTec.Tests
 		[Fact]
 		public void GetScenarioAnswersEveryTimeWithTheInitialConditions()
 		{
-			ScenarioCollection sc = NewCollection();
-			EconEnvironment initial = new EconEnvironment();
-			initial.Initialize(12, 2019, "US");
-			initial.AddMiscRate("CPI", 0.015);
-			sc.AddInitialConditions(initial);
+			ScenarioCollection sc = NewCollectionWithInitialConditions();
 			sc.InMemory = true;
 			sc.AddScenario(MakeScenario("1", 0.01));
 			Assert.NotNull(sc.GetScenario("1"));
