@@ -55,13 +55,20 @@ namespace DradeTec
 		}
 		~ScenarioCollection()
 		{
-			if (reader != null)
+			try
 			{
-				this.CloseReadXml();
+				if (reader != null)
+				{
+					this.CloseReadXml();
+				}
+				if (writer != null)
+				{
+					this.CloseWriteXml();
+				}
 			}
-			if (writer != null)
+			catch (System.Exception)
 			{
-				this.CloseWriteXml();
+				// the file stream may have been finalized first
 			}
 		}
 		public void Initialize()
@@ -93,13 +100,16 @@ namespace DradeTec
 			this.initialConditions = new ListDictionary();
 			reader = null;
 			writer = null;
-			this.curveFactories = new ListDictionary();
-			this.curveFactories.Add("BondData", new BondDataYieldCurveFactory());
-			this.curveFactories.Add("LinearInterp", new LinearInterpYieldCurveFactory());
-			this.curveFactories.Add("CubicInterp", new CubicInterpYieldCurveFactory());
-			this.curveFactories.Add("NSInterp", new NSInterpYieldCurveFactory());
-			this.curveFactories.Add("Nelson-Siegel", new NelsonSiegelYieldCurveFactory());
-			this.curveFactories.Add("Empty", new EmptyYieldCurveFactory());
+			if (this.curveFactories == null)
+			{
+				this.curveFactories = new ListDictionary();
+				this.curveFactories.Add("BondData", new BondDataYieldCurveFactory());
+				this.curveFactories.Add("LinearInterp", new LinearInterpYieldCurveFactory());
+				this.curveFactories.Add("CubicInterp", new CubicInterpYieldCurveFactory());
+				this.curveFactories.Add("NSInterp", new NSInterpYieldCurveFactory());
+				this.curveFactories.Add("Nelson-Siegel", new NelsonSiegelYieldCurveFactory());
+				this.curveFactories.Add("Empty", new EmptyYieldCurveFactory());
+			}
 		}
 		
 		#region IScenarioCollection Members
@@ -565,7 +575,7 @@ namespace DradeTec
 		{
 			if (curveFactories.Contains(aID))
 			{
-				YieldCurveFactory ycf = (YieldCurveFactory)curveFactories[aID];
+				IYieldCurveFactory ycf = (IYieldCurveFactory)curveFactories[aID];
 				return ycf.makeInstance();
 			}
 			else
@@ -623,6 +633,7 @@ namespace DradeTec
 			reader.XmlResolver = null;
 			if (!ReadXmlHeader())
 			{
+				CloseReadXml();
 				return false;
 			}
 			this.inMemory = false;
@@ -697,6 +708,10 @@ namespace DradeTec
 										xmlHeader = reader.Name;
 										switch (xmlHeader)
 										{
+											case "Startday":
+												xmlHeader = reader.ReadString();
+												StartDay = Convert.ToInt32(xmlHeader);
+												break;
 											case "Startmonth":
 												xmlHeader = reader.ReadString();
 												StartMonth = Convert.ToInt32(xmlHeader);
@@ -904,7 +919,7 @@ namespace DradeTec
 											EconEnvironment ee = new EconEnvironment();
 											ee.Initialize(Convert.ToInt32(datestr), cntStr);
 											ReadXmlEconEnvironment(ee);
-											this.initialConditions.Add(cntStr, ee);
+											this.AddInitialConditions(ee);
 											break;
 									}
 								}
@@ -915,7 +930,7 @@ namespace DradeTec
 							}
 						}
 					}
-					if (reader.NodeType == XmlNodeType.Element && reader.Name == "Scenario")
+					if ((reader.NodeType == XmlNodeType.Element && reader.Name == "Scenario") || (reader.NodeType == XmlNodeType.EndElement && reader.Name == "Scenarios"))
 					{
 						break;
 					}
@@ -988,6 +1003,7 @@ namespace DradeTec
 							}
 							if (!ReadXmlScenario(s))
 							{
+								CloseReadXml();
 								return false;
 							}
 							this.scenarios.Add(scenarioID, s);
@@ -1174,11 +1190,11 @@ namespace DradeTec
 								MessageBox.Show("Unknown yield curve storage type: " + ycd.StorageType + ". Yield curve will contain zeroes.", "Error reading economic scenario data");
 								return false;
 							}
-							ycf = (YieldCurveFactory)curveFactories[ycd.StorageType];
+							ycf = (IYieldCurveFactory)curveFactories[ycd.StorageType];
 							yc = ycf.makeInstance();
 								
 							reader.MoveToElement();
-							while (true)
+							while (!reader.IsEmptyElement)
 							{
 								if (!reader.Read())
 								{
@@ -1296,6 +1312,7 @@ namespace DradeTec
 				writer.WriteElementString("Comments", this.Comments);
 			writer.WriteEndElement();//end of CreationInfo
 			writer.WriteStartElement("StructureInfo");
+				writer.WriteElementString("Startday", StartDay.ToString());
 				writer.WriteElementString("Startmonth", StartMonth.ToString());
 				writer.WriteElementString("Startyear", StartYear.ToString());
 				writer.WriteElementString("MonthsPerPeriod", MonthsPerPeriod.ToString());
@@ -1422,7 +1439,7 @@ namespace DradeTec
 			
 			writer.WriteStartElement("Scenario");
 			writer.WriteAttributeString("ID", s.ID);
-			if (s.Risk.Length > 0 || s.Weight > 0)
+			if (s.Risk.Length > 0 || s.Weight > 0 || s.Pattern.Length > 0 || s.Level != 0)
 			{
 				writer.WriteAttributeString("Weight", s.Weight.ToString());
 				writer.WriteAttributeString("Risk", s.Risk);
@@ -1470,7 +1487,7 @@ namespace DradeTec
 				yce = e.YieldCurves.GetEnumerator();
 				while (yce.MoveNext())
 				{
-					YieldCurve yc = (YieldCurve)yce.Value;
+					IYieldCurve yc = (IYieldCurve)yce.Value;
 					writer.WriteStartElement("YieldCurve");
 					writer.WriteAttributeString("Grade", yce.Key.ToString());
 					foreach (string s in yc.StoredValues.Keys)

@@ -61,6 +61,43 @@ namespace DradeTec.Tests
 			return s;
 		}
 
+		// a curve and its factory of the caller's own, through the interfaces only: the rate stored at 12 months everywhere
+		class OwnCurve : IYieldCurve, IYieldCurveFactory
+		{
+			readonly System.Collections.Specialized.ListDictionary storedValues = new System.Collections.Specialized.ListDictionary();
+
+			public IYieldCurve makeInstance()
+			{
+				return new OwnCurve();
+			}
+
+			public void SetStoredValue(string id, double value)
+			{
+				storedValues.Add(id, value);
+			}
+
+			public void SetInterestRate(int months, double rate)
+			{
+				SetStoredValue("#" + months, rate);
+			}
+
+			public double GetRate(YieldCurveType whichCurve, int months, int compounding)
+			{
+				return (double)storedValues["#12"];
+			}
+
+			public string StorageType { get; set; }
+
+			public System.Collections.IDictionary StoredValues
+			{
+				get { return storedValues; }
+			}
+
+			public void ReleaseMemory()
+			{
+			}
+		}
+
 		ScenarioCollection WriteInMemory(params string[] ids)
 		{
 			ScenarioCollection sc = NewCollection();
@@ -107,8 +144,7 @@ namespace DradeTec.Tests
 			Assert.Equal("7", read.GeneratorSeed);
 			Assert.Equal("Ann", read.CreatorName);
 			Assert.Equal("test", read.Comments);
-			Assert.Equal(2020, read.StartYear);
-			Assert.Equal(1, read.StartMonth);
+			Assert.Equal(20200115, read.StartDate);
 			Assert.Equal(12, read.MonthsPerPeriod);
 			Assert.Equal("Euro", read.GetCurrencyName("EUR"));
 			Assert.Equal(ExchangeRateQuotationType.indirect, read.GetCurrencyQuotation("EUR"));
@@ -151,13 +187,30 @@ namespace DradeTec.Tests
 			IYieldCurve yc = new NSInterpYieldCurveFactory().makeInstance();
 			yc.SetInterestRate(24, 0.05);
 			s.GetEnvironment(1, 2020, "US").AddCurve("Fit", yc);
+			sc.AddYieldCurve("Own", "Own", "Own", "", "");
+			IYieldCurve own = new OwnCurve();
+			own.SetInterestRate(12, 0.07);
+			s.GetEnvironment(1, 2020, "US").AddCurve("Own", own);
 			sc.InMemory = true;
 			sc.AddScenario(s);
 			Assert.True(sc.WriteXml(file));
 
+			// registered before a whole read
+			ScenarioCollection whole = new ScenarioCollection();
+			whole.Initialize();
+			whole.AddYieldCurveFactory("Fitted", new NSInterpYieldCurveFactory());
+			whole.AddYieldCurveFactory("Own", new OwnCurve());
+			Assert.True(whole.ReadXml(file));
+			IScenario wholeScenario = whole.GetScenario("1");
+			IEconEnvironment e = wholeScenario.GetEnvironment(1, 2020, "US");
+			Assert.IsType<OwnCurve>(e.GetCurve("Own"));
+			Assert.Equal(0.07, e.GetIntRate("Own", YieldCurveType.spotCurve, 60, 1));
+			wholeScenario.ReleaseCurveMemory();
+
 			ScenarioCollection read = new ScenarioCollection();
 			Assert.True(read.OpenReadXml(file));
 			read.AddYieldCurveFactory("Fitted", new NSInterpYieldCurveFactory());
+			read.AddYieldCurveFactory("Own", new OwnCurve());
 			IYieldCurve back = read.GetScenario("1").GetEnvironment(1, 2020, "US").GetCurve("Fit");
 			read.CloseReadXml();
 			Assert.Equal("NSInterp", back.StorageType);
@@ -190,6 +243,10 @@ namespace DradeTec.Tests
 			Assert.Equal(2, read.NumScenarios);
 			Assert.Equal(new[] { "1", "2" }, read.ScenarioIDs.Cast<string>().OrderBy(id => id));
 			AssertScenario(read.GetScenario("2"), "2");
+
+			WriteInMemory();
+			Assert.True(read.ReadXml(file));
+			Assert.Equal(0, read.NumScenarios);
 		}
 
 		[Fact]
@@ -226,6 +283,10 @@ namespace DradeTec.Tests
 		public void InitialConditionsAreAddedToEveryScenarioRead()
 		{
 			ScenarioCollection sc = NewCollectionWithInitialConditions();
+			EconEnvironment earlier = new EconEnvironment();
+			earlier.Initialize(6, 2019, "US");
+			earlier.AddMiscRate("CPI", 0.01);
+			sc.AddInitialConditions(earlier);
 			sc.InMemory = true;
 			sc.AddScenario(MakeScenario("1", 0.01));
 			sc.AddScenario(MakeScenario("2", 0.02));
@@ -237,6 +298,7 @@ namespace DradeTec.Tests
 			{
 				IScenario s = read.GetScenario(id);
 				Assert.Equal(0.015, s.GetEnvironment(12, 2019, "US").GetMiscRate("CPI"));
+				Assert.Equal(0.01, s.GetEnvironment(6, 2019, "US").GetMiscRate("CPI"));
 				AssertScenario(s, id);
 			}
 			read.CloseReadXml();
@@ -251,6 +313,10 @@ namespace DradeTec.Tests
 
 			ScenarioCollection read = new ScenarioCollection();
 			Assert.False(read.OpenReadXml(Path.Combine(dir, "c.txt")));
+			// a file cut short in its header is refused, and the next open goes ahead
+			File.WriteAllText(Path.Combine(dir, "cut.xml"), File.ReadAllText(file).Substring(0, 200));
+			File.Copy(Path.Combine(dir, "c.offsets.xml"), Path.Combine(dir, "cut.offsets.xml"));
+			Assert.False(read.OpenReadXml(Path.Combine(dir, "cut.xml")));
 			Assert.True(read.OpenReadXml(file));
 			Assert.False(read.OpenReadXml(file));
 			Assert.False(read.OpenWriteXml(Path.Combine(dir, "d.xml")));
@@ -289,8 +355,12 @@ namespace DradeTec.Tests
 			s.Risk = "R1";
 			s.Pattern = "Up";
 			s.Level = 2;
+			Scenario patternOnly = MakeScenario("2", 0.02);
+			patternOnly.Pattern = "Down";
+			patternOnly.Level = 3;
 			sc.InMemory = true;
 			sc.AddScenario(s);
+			sc.AddScenario(patternOnly);
 			Assert.True(sc.WriteXml(file));
 
 			ScenarioCollection read = new ScenarioCollection();
@@ -300,14 +370,18 @@ namespace DradeTec.Tests
 			Assert.Equal("R1", back.Risk);
 			Assert.Equal("Up", back.Pattern);
 			Assert.Equal(2.0, back.Level);
+			Assert.Equal("Down", read.GetScenario("2").Pattern);
+			Assert.Equal(3.0, read.GetScenario("2").Level);
 		}
 
 		[Fact]
-		public void NelsonSiegelCurveReadsBackWithItsRates()
+		public void NelsonSiegelAndEmptyCurvesReadBackWithTheirRates()
 		{
 			ScenarioCollection sc = NewCollection();
+			sc.AddYieldCurve("None", "No values", "Empty", "", "");
 			sc.AddYieldCurve("NS", "Parametric", "Nelson-Siegel", "", "");
 			Scenario s = MakeScenario("1", 0.01);
+			s.GetEnvironment(1, 2020, "US").AddCurve("None", new EmptyYieldCurveFactory().makeInstance());
 			IYieldCurve yc = new NelsonSiegelYieldCurveFactory().makeInstance();
 			yc.SetStoredValue("b0", 0.04);
 			yc.SetStoredValue("b1", -0.02);
@@ -322,6 +396,7 @@ namespace DradeTec.Tests
 			Assert.True(read.ReadXml(file));
 			IEconEnvironment e = read.GetScenario("1").GetEnvironment(1, 2020, "US");
 			Assert.Equal(yc.GetRate(YieldCurveType.spotCurve, 120, 1), e.GetIntRate("NS", YieldCurveType.spotCurve, 120, 1), 12);
+			Assert.Equal("Empty", e.GetCurve("None").StorageType);
 		}
 	}
 }

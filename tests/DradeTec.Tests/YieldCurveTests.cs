@@ -31,6 +31,8 @@ namespace DradeTec.Tests
 			Assert.Equal((Annual(0.02) + Annual(0.04)) / 2, yc.GetRate(YieldCurveType.bondCurve, 18, 1), 12);
 			Assert.Equal(2 * Annual(0.04) - Annual(0.02), yc.GetRate(YieldCurveType.bondCurve, 36, 1), 12);
 			Assert.Equal(2 * Annual(0.02) - Annual(0.04), yc.GetRate(YieldCurveType.bondCurve, 0, 1), 12);
+			IYieldCurve longer = MakeCurve(new LinearInterpYieldCurveFactory(), 12, 0.02, 480, 0.05);
+			Assert.Equal((Annual(0.02) + Annual(0.05)) / 2, longer.GetRate(YieldCurveType.bondCurve, 246, 1), 12);
 		}
 
 		[Fact]
@@ -47,12 +49,17 @@ namespace DradeTec.Tests
 				Assert.True(rate > previous);
 				previous = rate;
 			}
+			// two points, the tangents at both are their secant: a straight line, whatever their order and up to or past 360
+			IYieldCurve to360 = MakeCurve(new CubicInterpYieldCurveFactory(), 360, 0.05, 12, 0.02);
+			Assert.Equal((Annual(0.02) + Annual(0.05)) / 2, to360.GetRate(YieldCurveType.bondCurve, 186, 1), 12);
+			IYieldCurve past360 = MakeCurve(new CubicInterpYieldCurveFactory(), 12, 0.02, 480, 0.05);
+			Assert.Equal((Annual(0.02) + Annual(0.05)) / 2, past360.GetRate(YieldCurveType.bondCurve, 246, 1), 12);
 		}
 
 		[Fact]
 		public void BondDataGivesItsPointsOnly()
 		{
-			IYieldCurve yc = MakeCurve(new BondDataYieldCurveFactory(), 12, 0.02, 24, 0.04);
+			IYieldCurve yc = MakeCurve(new BondDataYieldCurveFactory(), 12, 0.02, 24, 0.04, 480, 0.05);
 			Assert.Equal(Annual(0.04), yc.GetRate(YieldCurveType.bondCurve, 24, 1), 12);
 			Assert.Equal(0.0, yc.GetRate(YieldCurveType.bondCurve, 18, 1));
 		}

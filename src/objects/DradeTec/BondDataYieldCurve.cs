@@ -27,7 +27,7 @@ namespace DradeTec
 					calcSpotFromBond();
 					break;
 				case YieldCurveType.bondCurve:
-					bondRates = new double[361];
+					bondRates = newBondRates();
 					foreach ( string sName in storedValues.Keys ) 
 					{
 						tempstring=sName.Substring(1);

@@ -42,7 +42,7 @@ namespace DradeTec
 					else 
 					{	
 						temp = new int[len];
-						bondRates = new double[361];
+						bondRates = newBondRates();
 						temp1 = new int[len+1];
 						r = new double[len+1];
 						s = new double[len+1]; 
@@ -61,13 +61,15 @@ namespace DradeTec
 							r[i]=(Math.Pow((1.0+(double)r[i]/2.0),2.0)-1.0);
 							i++;
 						}
+						Array.Sort(temp);
+						Array.Sort(temp1, r, 0, len);
 								
 						double sum1=0;
 						double sum2=0;
 						double sum3=0;
 						double sum4=0;
 						bondRatesAvail=true;
-						if(temp1[len-1]!=360){
+						if(temp1[len-1]<360){
 							try{
 								i=0;
 								for(i=0;i<len;i++)
@@ -85,6 +87,10 @@ namespace DradeTec
 								temp1[len]=361;
 							}
 							catch(Exception){bondRatesAvail=false;}
+						}
+						else
+						{
+							len--; //no extra point: the last closing point ends the last segment
 						}
 						
 						try{

@@ -71,7 +71,7 @@ namespace DradeTec
         public IYieldCurve GetCurve(string aGrade)
         {
             if ( yieldCurves.Contains(aGrade) ) {
-                return (YieldCurve) yieldCurves[aGrade];
+                return (IYieldCurve) yieldCurves[aGrade];
             }
             else {
                 return null;
@@ -81,7 +81,7 @@ namespace DradeTec
         public double GetIntRate(string aGrade, YieldCurveType ycType, int months, int compounding)
         {
             if ( yieldCurves.Contains(aGrade) ) {
-                return ((YieldCurve) yieldCurves[aGrade]).GetRate(ycType, months, compounding);
+                return ((IYieldCurve) yieldCurves[aGrade]).GetRate(ycType, months, compounding);
             }
             else {
                 return (double) 0.0;//if the curve does not exist, we assume that the rate is zero
@@ -90,7 +90,7 @@ namespace DradeTec
 
         public void ReleaseCurveMemory()
         {
-            foreach ( YieldCurve y in yieldCurves.Values ) {
+            foreach ( IYieldCurve y in yieldCurves.Values ) {
                 y.ReleaseMemory();
             }
         }

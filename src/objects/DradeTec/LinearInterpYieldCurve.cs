@@ -34,7 +34,7 @@ namespace DradeTec
 					else 
 					{		
 						temp = new int[len];
-						bondRates = new double[361];
+						bondRates = newBondRates();
 						i=0;
 						foreach ( string sName in storedValues.Keys ) 
 						{

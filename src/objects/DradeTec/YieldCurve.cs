@@ -180,6 +180,19 @@ namespace DradeTec
 		}
 
 		/// <summary>
+		/// Returns a new array for the bond rates of months 0 to 360 and of every stored month beyond
+		/// </summary>
+		protected double[] newBondRates()
+		{
+			int last = 360;
+			foreach (string sName in storedValues.Keys)
+			{
+				last = Math.Max(last, Convert.ToInt32(sName.Substring(1)));
+			}
+			return new double[last + 1];
+		}
+
+		/// <summary>
 		/// Frees memory set aside for values by the Yield Curve
 		/// </summary>
 		public void ReleaseMemory()
