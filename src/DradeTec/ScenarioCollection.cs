@@ -3,9 +3,6 @@ using System.Collections;
 using System.Collections.Specialized;
 using System.IO;
 using System.Xml;
-using Microsoft.Win32.SafeHandles;
-using System.Security;
-using System.Security.Permissions;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
@@ -97,7 +94,6 @@ namespace DradeTec
 			countries = new ListDictionary();
 			baseCurrency = "USD";
 			this.exchangeRateQuotationMethod = ExchangeRateQuotationType.direct;
-			this.initialConditions = new ListDictionary();
 			reader = null;
 			writer = null;
 			if (this.curveFactories == null)
@@ -709,20 +705,16 @@ namespace DradeTec
 										switch (xmlHeader)
 										{
 											case "Startday":
-												xmlHeader = reader.ReadString();
-												StartDay = Convert.ToInt32(xmlHeader);
+												StartDay = Convert.ToInt32(reader.ReadString());
 												break;
 											case "Startmonth":
-												xmlHeader = reader.ReadString();
-												StartMonth = Convert.ToInt32(xmlHeader);
+												StartMonth = Convert.ToInt32(reader.ReadString());
 												break;
 											case "Startyear":
-												xmlHeader = reader.ReadString();
-												StartYear = Convert.ToInt32(xmlHeader);
+												StartYear = Convert.ToInt32(reader.ReadString());
 												break;
 											case "MonthsPerPeriod":
-												xmlHeader = reader.ReadString();
-												MonthsPerPeriod = Convert.ToInt32(xmlHeader);
+												MonthsPerPeriod = Convert.ToInt32(reader.ReadString());
 												break;
 										}
 									}
@@ -741,10 +733,8 @@ namespace DradeTec
 									}
 									if (reader.NodeType == XmlNodeType.Element)
 									{
-										xmlHeader = reader.Name;
 										string atr = reader.GetAttribute(0);
-										xmlHeader = reader.ReadString();
-										this.Countries.Add(atr, xmlHeader);
+										this.Countries.Add(atr, reader.ReadString());
 									}
 									if (reader.Name == "Countries")
 									{
@@ -762,11 +752,10 @@ namespace DradeTec
 									}
 									if (reader.NodeType == XmlNodeType.Element)
 									{
-										xmlHeader = reader.Name;
 										string atr = reader.GetAttribute(0);
 										CurrencyNameQuotation cnq = new CurrencyNameQuotation();
-										string g = reader.GetAttribute(1);
-										switch(g)
+										string quotation = reader.GetAttribute(1);
+										switch(quotation)
 										{
 											case "direct":
 												cnq.Quotation = ExchangeRateQuotationType.direct;
@@ -845,10 +834,8 @@ namespace DradeTec
 									}
 									if (reader.NodeType == XmlNodeType.Element)
 									{
-										xmlHeader = reader.Name;
 										string atr = reader.GetAttribute(0);
-										xmlHeader = reader.ReadString();
-										this.EquityTypes.Add(atr, xmlHeader);
+										this.EquityTypes.Add(atr, reader.ReadString());
 									}
 									if (reader.Name == "EquityTypes")
 									{
@@ -865,10 +852,8 @@ namespace DradeTec
 									}
 									if (reader.NodeType == XmlNodeType.Element)
 									{
-										xmlHeader = reader.Name;
 										string atr = reader.GetAttribute(0);
-										xmlHeader = reader.ReadString();
-										this.MiscRates.Add(atr, xmlHeader);
+										this.MiscRates.Add(atr, reader.ReadString());
 									}
 									if (reader.Name == "MiscRates")
 									{
@@ -907,13 +892,11 @@ namespace DradeTec
 									{
 										case "EconConditions":
 											reader.MoveToFirstAttribute();
-											string aname = reader.Name;
 											string datestr = reader.Value;
 											datestr = datestr.Replace("-","");
 											string cntStr = "";
 											if (reader.MoveToNextAttribute())
 											{
-												string bname = reader.Name;
 												cntStr = reader.Value;
 											}
 											EconEnvironment ee = new EconEnvironment();
@@ -987,7 +970,6 @@ namespace DradeTec
 					{
 						case "Scenario" :
 							reader.MoveToFirstAttribute();
-							string aname = reader.Name;
 							string scenarioID = reader.Value;
 							Scenario s = new Scenario();
 							s.Initialize(scenarioID);
@@ -1036,31 +1018,22 @@ namespace DradeTec
 			if (reader.Name == "Scenario")
 			{
 				reader.MoveToFirstAttribute();
-				string aname = reader.Name;
 				string scenarioID = reader.Value;
 				s.Initialize(scenarioID);
 				                
 				if (reader.AttributeCount > 1)
 				{
 					reader.MoveToNextAttribute();
-					string bname = reader.Name;
-					double weight = Convert.ToDouble(reader.Value);
-					s.Weight = weight;
+					s.Weight = Convert.ToDouble(reader.Value);
 					reader.MoveToNextAttribute();
-					string risk = reader.Name;
-					risk = reader.Value;
-					s.Risk = risk;
+					s.Risk = reader.Value;
 				}
 				if (reader.AttributeCount > 3)
 				{
 					reader.MoveToNextAttribute();
-					string cname = reader.Name;
-					string pattern = reader.Value;
-					s.Pattern = pattern;
+					s.Pattern = reader.Value;
 					reader.MoveToNextAttribute();
-					string dname = reader.Name;
-					double level = Convert.ToDouble(reader.Value);
-					s.Level = level;
+					s.Level = Convert.ToDouble(reader.Value);
 				}
 				if (!ReadXmlScenario(s))
 				{
@@ -1099,13 +1072,11 @@ namespace DradeTec
 					{
 						case "EconConditions":
 							reader.MoveToFirstAttribute();
-							string aname = reader.Name;
 							date = reader.Value;
 							date = date.Replace("-","");
 							cnt = "";
 							if (reader.MoveToNextAttribute())
 							{
-								string bname = reader.Name;
 								cnt = reader.Value;
 							}
 							e = new EconEnvironment();
@@ -1124,13 +1095,11 @@ namespace DradeTec
 							while (reader.Name != "ExchRates")
 							{
 								reader.MoveToFirstAttribute();
-								string dateName = reader.Name;
 								date = reader.Value;
 								date = date.Replace("-","");
 								cnt = "";
 								if (reader.MoveToNextAttribute())
 								{
-									string currencyName = reader.Name;
 									cnt = reader.Value;
 								}
 								reader.MoveToElement();
@@ -1202,10 +1171,8 @@ namespace DradeTec
 								}
 								if (reader.NodeType == XmlNodeType.Element)
 								{
-									xmlEconHeader = reader.Name;
 									string d = reader.GetAttribute(0);
-									xmlEconHeader = reader.ReadString();
-									yc.SetStoredValue(d, Convert.ToDouble(xmlEconHeader));
+									yc.SetStoredValue(d, Convert.ToDouble(reader.ReadString()));
 								}
 								if (reader.Name == "YieldCurve")
 								{
