@@ -405,11 +405,11 @@ namespace DradeTec
 		/// <returns></returns>
 		public string GetCurrencyName(string aID)
 		{
-			CurrencyNameQuotation  cnc = (CurrencyNameQuotation)this.Currencies[aID];
+			CurrencyNameQuotation  cnq = (CurrencyNameQuotation)this.Currencies[aID];
 			
-			if (cnc != null)
+			if (cnq != null)
 			{
-				return cnc.Name;
+				return cnq.Name;
 			}
 			else
 			{
@@ -423,11 +423,11 @@ namespace DradeTec
 		/// <returns></returns>
 		public ExchangeRateQuotationType GetCurrencyQuotation(string aID)
 		{
-			CurrencyNameQuotation  cnc = (CurrencyNameQuotation)this.Currencies[aID];
+			CurrencyNameQuotation  cnq = (CurrencyNameQuotation)this.Currencies[aID];
 			
-			if (cnc != null)
+			if (cnq != null)
 			{
-				return cnc.Quotation;
+				return cnq.Quotation;
 			}
 			else
 			{
@@ -1123,7 +1123,7 @@ namespace DradeTec
 		protected bool ReadXmlEconEnvironment(EconEnvironment e)
 		{
 			string xmlEconHeader;
-			string grad;
+			string grade;
 			string pname;
 			double income = 0;
 			double growth = 0;
@@ -1147,11 +1147,11 @@ namespace DradeTec
 					{
 						case "YieldCurve":
 							reader.MoveToFirstAttribute();
-							grad = reader.Value;
-							ycd = GetYieldCurveDescriptor(grad);
+							grade = reader.Value;
+							ycd = GetYieldCurveDescriptor(grade);
 							if (ycd == null)
 							{
-								MessageBox.Show("Unknown yield curve type: " + grad + " Yield curve will contain zeroes", "Error reading scenario data");
+								MessageBox.Show("Unknown yield curve type: " + grade + " Yield curve will contain zeroes", "Error reading scenario data");
 								return false;
 							}
 							if (!curveFactories.Contains(ycd.StorageType))
@@ -1179,7 +1179,7 @@ namespace DradeTec
 									break;
 								}
 							}
-							e.AddCurve(grad, yc);
+							e.AddCurve(grade, yc);
 							break;
 						case "EquityReturn":
 							reader.MoveToFirstAttribute();
@@ -1287,12 +1287,12 @@ namespace DradeTec
 			if (this.Curves.Count > 0)
 			{
 				writer.WriteStartElement("YieldCurves");
-				foreach (String yyc in Curves.Keys)
+				foreach (String curveID in Curves.Keys)
 				{
 					writer.WriteStartElement("YieldCurve");
-					writer.WriteAttributeString("id", yyc);
+					writer.WriteAttributeString("id", curveID);
 				
-					YieldCurveDescriptor ycd = (YieldCurveDescriptor)Curves[yyc];
+					YieldCurveDescriptor ycd = (YieldCurveDescriptor)Curves[curveID];
 					writer.WriteElementString("Name", ycd.Name);
 					writer.WriteElementString("QualityScale", ycd.QualityScale);
 					writer.WriteElementString("QualityLevel", ycd.QualityLevel);
@@ -1417,14 +1417,14 @@ namespace DradeTec
 			{
 				writer.WriteStartElement("ExchRates");
 
-				System.Collections.IDictionaryEnumerator ide3 = s.ExchangeRates.GetEnumerator();
-				while (ide3.MoveNext())
+				System.Collections.IDictionaryEnumerator ide = s.ExchangeRates.GetEnumerator();
+				while (ide.MoveNext())
 				{
-					dc = (DateCountry)ide3.Key;
+					dc = (DateCountry)ide.Key;
 					writer.WriteStartElement("ExchRate");
 					writer.WriteAttributeString("Date", dateToString(dc.DateNum));
 					writer.WriteAttributeString("Currency", dc.Country);
-					writer.WriteString(ide3.Value.ToString());
+					writer.WriteString(ide.Value.ToString());
 					writer.WriteEndElement();
 				}
 				writer.WriteEndElement();
