@@ -32,13 +32,8 @@ namespace DradeTec
 					{
 						tempstring=sName.Substring(1);
 						i=Convert.ToInt32(tempstring);
-                        if ( ! storedValues.Contains(sName) ) {
-							bondRates[i] = (double) storedValues[sName];
-						}
-						else {
-							bondRates[i] = (double) storedValues[sName];
-						}
-						bondRates[i] = (Math.Pow((1.0+(double)bondRates[i]/2.0),2.0)-1.0);
+						bondRates[i] = (double) storedValues[sName];
+						bondRates[i] = (Math.Pow((1.0+bondRates[i]/2.0),2.0)-1.0);
 					}
 					bondRatesAvail=true;
 					break;

@@ -57,8 +57,8 @@ namespace DradeTec
 
 							bondRates[temp[i]] = (double) storedValues[sName];
 							r[i]=(double) storedValues[sName];
-							bondRates[temp[i]]=(Math.Pow((1.0+(double)bondRates[temp[i]]/2.0),2.0)-1.0);
-							r[i]=(Math.Pow((1.0+(double)r[i]/2.0),2.0)-1.0);
+							bondRates[temp[i]]=(Math.Pow((1.0+bondRates[temp[i]]/2.0),2.0)-1.0);
+							r[i]=(Math.Pow((1.0+r[i]/2.0),2.0)-1.0);
 							i++;
 						}
 						Array.Sort(temp);

@@ -84,7 +84,7 @@ namespace DradeTec
                 return ((IYieldCurve) yieldCurves[aGrade]).GetRate(ycType, months, compounding);
             }
             else {
-                return (double) 0.0;//if the curve does not exist, we assume that the rate is zero
+                return 0.0;//if the curve does not exist, we assume that the rate is zero
             }
         }
 

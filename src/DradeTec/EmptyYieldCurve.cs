@@ -22,7 +22,7 @@ namespace DradeTec
 					{
 						spotRates = new double[361];
 						for ( i = 0; i < 361; ++i ) {
-							spotRates[i] = (double) 0.0;
+							spotRates[i] = 0.0;
 						}				
 						spotRatesAvail=true;
 					}
@@ -33,7 +33,7 @@ namespace DradeTec
 					{
 						fwdRates = new double[361];
 						for ( i = 0; i < 361; ++i ) {
-							fwdRates[i] = (double) 0.0;
+							fwdRates[i] = 0.0;
 						}
 						fwdRatesAvail=true;
 					}
@@ -44,7 +44,7 @@ namespace DradeTec
 					{
 						bondRates = new double[361];
 						for ( i = 0; i < 361; ++i ) {
-							bondRates[i] = (double) 0.0;
+							bondRates[i] = 0.0;
 						}
 						bondRatesAvail=true;
 					}

@@ -41,7 +41,7 @@ namespace DradeTec
 							tempstring=sName.Substring(1);
 							temp[i] = Convert.ToInt32(tempstring);
 							bondRates[temp[i]] = (double) storedValues[sName];
-							bondRates[temp[i]] = (Math.Pow((1.0+(double)bondRates[temp[i]]/2.0),2.0)-1.0);
+							bondRates[temp[i]] = (Math.Pow((1.0+bondRates[temp[i]]/2.0),2.0)-1.0);
 							i++;
 						}
 						Array.Sort(temp);

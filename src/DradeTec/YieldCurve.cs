@@ -89,10 +89,10 @@ namespace DradeTec
 			spotRates[0]=fwdRates[0];
 			for(i=1;i<361;i++)
 			{
-				prodgrowth*=Math.Pow(1+((double)fwdRates[i]),0.0833333333);
+				prodgrowth*=Math.Pow(1+fwdRates[i],0.0833333333);
 
 				y=(double)i/12; //the number of years 
-				spotRates[i]=(Math.Pow(prodgrowth,1/(double)y)-1);	
+				spotRates[i]=(Math.Pow(prodgrowth,1/y)-1);	
 			}
 			spotRatesAvail=true;		
 		}
@@ -105,7 +105,7 @@ namespace DradeTec
 			for(i=1;i<361;i++)
 			{
 				y=(double)i/12; //the number of years 
-				fwdRates[i]= Math.Pow((1+(double)spotRates[i]),y)/Math.Pow((1+(double)spotRates[i-1]),y-0.0833333333);
+				fwdRates[i]= Math.Pow((1+spotRates[i]),y)/Math.Pow((1+spotRates[i-1]),y-0.0833333333);
 				fwdRates[i]=Math.Pow(fwdRates[i],12)-1;
 			}
 			fwdRatesAvail=true;
@@ -126,17 +126,17 @@ namespace DradeTec
 			for(m=1;m<361;m++)
 			{
 				yearsToPayment=m/12.0; //in years
-				discountedPayment=Math.Pow(1.0+(double)spotRates[m],-yearsToPayment);//discount factor
+				discountedPayment=Math.Pow(1.0+spotRates[m],-yearsToPayment);//discount factor
 
 				j=(1+((m-1)%6));
 			
-				double rightpart=Math.Pow(1+((double)bondRates[m-1]/2.0),(6-j)/(double)6.0);
+				double rightpart=Math.Pow(1+(bondRates[m-1]/2.0),(6-j)/6.0);
 			
 				k=j-1;
 				bDiscountedCashFlows[k]=bDiscountedCashFlows[k]+discountedPayment/2.0;
 				bondRates[m]=(((rightpart)-(discountedPayment)) / (bDiscountedCashFlows[k]));
 
-				bondRates[m] = (Math.Pow((1.0+(double)bondRates[m]/2.0),2.0)-1.0);
+				bondRates[m] = (Math.Pow((1.0+bondRates[m]/2.0),2.0)-1.0);
 			} 
 			bondRatesAvail=true;
 		}
@@ -160,7 +160,7 @@ namespace DradeTec
 			for(m=7;m<361;m++)
 			{
 				yearsToPayment=m/12.0; //in years
-				discountedPayment=Math.Pow(1.0+(double)spotRates[m-6],-(yearsToPayment-0.5));//discount factor
+				discountedPayment=Math.Pow(1.0+spotRates[m-6],-(yearsToPayment-0.5));//discount factor
 
 				j=(1+((m-1)%6));
 				double rightpart;
@@ -168,7 +168,7 @@ namespace DradeTec
 				double bondPayment = bondRates[m];
 				double bondPlusSpot=2.0*(Math.Pow(1.0+bondPayment,0.5)-1.0);
 			
-				rightpart=Math.Pow((1+bondPlusSpot/2.0),(6-j)/(double)6.0);
+				rightpart=Math.Pow((1+bondPlusSpot/2.0),(6-j)/6.0);
 			
 				k=j-1;
 				sDiscountedCashFlows[k]=sDiscountedCashFlows[k]+discountedPayment/2.0;
