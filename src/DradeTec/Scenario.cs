@@ -32,13 +32,13 @@ namespace DradeTec
 			
 		}
 		
-		protected double weight {set; get;}
+		protected double weight;
 
-		protected string risk {set;get;}
+		protected string risk;
 		
-		protected string pattern {set; get;}
+		protected string pattern;
 
-		protected double level {set; get;}
+		protected double level;
 
 		public System.Collections.IDictionary Path 
 		{
